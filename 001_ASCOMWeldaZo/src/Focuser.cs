@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using ASCOM.DeviceInterface;
 using ASCOM.Utilities;
-using ASCOM.Utilities.Exceptions;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-using Optec;
+using Jalrobex;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -35,7 +35,7 @@ namespace ClientBasedConnectionObject
 		// Constructor is caller b the instance method.
 		private Hub(string driverId)
 		{
-			Optec.EventLogger.LogMessage("Constructing NON-STATIC Hub class instance " + driverId, TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Constructing NON-STATIC Hub class instance " + driverId, TraceLevel.Info);
 			// Replaces the whole map, so building another instance would drop every client
 			// recorded so far.
 			Hub.clientConnections = new Dictionary<string, bool>();
@@ -45,7 +45,7 @@ namespace ClientBasedConnectionObject
 		{
 			// Execute our static constructor stuff here.
 			Hub.clientConnections = new Dictionary<string, bool>();
-			Optec.EventLogger.LogMessage("Constructing STATIC Hub class.", TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Constructing STATIC Hub class.", TraceLevel.Info);
 
 			// The instance is created here, so the null check in Instance only runs if the field
 			// is cleared.
@@ -126,7 +126,7 @@ namespace ClientBasedConnectionObject
 		/// </summary>
 		public void ForceHubDisconnect()
 		{
-			Optec.EventLogger.LogMessage("Forcing All Clients and Hub to disconnect", TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Forcing All Clients and Hub to disconnect", TraceLevel.Info);
 
 			// Removes the IDs too, so GetUniqueDriverId can hand out names that were used before.
 			Hub.clientConnections.Clear();
@@ -151,7 +151,7 @@ namespace ClientBasedConnectionObject
 				iterNumber++;
 			}
 
-			Optec.EventLogger.LogMessage("Acquired unique Driver id (" + uniqueDriverId + ") for driver with base ID " + baseDriverId, TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Acquired unique Driver id (" + uniqueDriverId + ") for driver with base ID " + baseDriverId, TraceLevel.Info);
 
 			// Reserves the ID as disconnected right away, so the next call cannot return it again.
 			Hub.clientConnections.Add(uniqueDriverId, false);
@@ -160,7 +160,7 @@ namespace ClientBasedConnectionObject
 
 		public void ConnectClient(string uniqueID)
 		{
-			Optec.EventLogger.LogMessage("Request received to connect client: " + uniqueID, TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Request received to connect client: " + uniqueID, TraceLevel.Info);
 			
 			// If the key doesn't exist yet, add it.
 			if (!Hub.clientConnections.ContainsKey(uniqueID))
@@ -175,14 +175,14 @@ namespace ClientBasedConnectionObject
 
 		public void DisconnectClient(string uniqueID)
 		{
-			Optec.EventLogger.LogMessage("Disconnecting Client: " + uniqueID, TraceLevel.Info);
+			Jalrobex.EventLogger.LogMessage("Disconnecting Client: " + uniqueID, TraceLevel.Info);
 			if (Hub.clientConnections.ContainsKey(uniqueID))
 			{
 				Hub.clientConnections[uniqueID] = false;
 			}
 			else
 			{
-				Optec.EventLogger.LogMessage("Attempted to disconnect client (" + uniqueID + ") but item was not found in connection list.", TraceLevel.Warning);
+				Jalrobex.EventLogger.LogMessage("Attempted to disconnect client (" + uniqueID + ") but item was not found in connection list.", TraceLevel.Warning);
 			}
 		}
 		/// <summary>

@@ -1,0 +1,34 @@
+// Stand-in for the ASCOM Platform's focuser interface: the members that a client calls.
+using System;
+using System.Collections;
+
+namespace ASCOM.DeviceInterface
+{
+    public interface IFocuserV2 : IDisposable
+    {
+        void SetupDialog();
+        ArrayList SupportedActions { get; }
+        string Action(string actionName, string actionParameters);
+        void CommandBlind(string command, bool raw);
+        bool CommandBool(string command, bool raw);
+        string CommandString(string command, bool raw);
+        bool Connected { get; set; }
+        string Description { get; }
+        string DriverInfo { get; }
+        string DriverVersion { get; }
+        short InterfaceVersion { get; }
+        string Name { get; }
+        bool Absolute { get; }
+        void Halt();
+        bool IsMoving { get; }
+        bool Link { get; set; }
+        int MaxIncrement { get; }
+        int MaxStep { get; }
+        void Move(int Position);
+        int Position { get; }
+        double StepSize { get; }
+        bool TempComp { get; set; }
+        bool TempCompAvailable { get; }
+        double Temperature { get; }
+    }
+}
