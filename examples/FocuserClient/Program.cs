@@ -4,6 +4,7 @@
 //   Name=a,b     calls a method with those arguments
 //   2:Name...    the same on a second client, which shares the device with the first
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -41,7 +42,10 @@ namespace FocuserClient
             string[] parts = call.Split(new[] { '=' }, 2);
             PropertyInfo property = typeof(Focuser).GetProperty(parts[0]);
             if (property != null && parts.Length == 1)
-                return property.GetValue(focuser);
+            {
+                object value = property.GetValue(focuser);
+                return value is ArrayList ? string.Join(", ", ((ArrayList)value).ToArray()) : value;
+            }
             if (property != null)
             {
                 property.SetValue(focuser, Convert.ChangeType(parts[1], property.PropertyType, CultureInfo.InvariantCulture));
