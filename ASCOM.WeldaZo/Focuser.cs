@@ -132,7 +132,7 @@ namespace ASCOM.WeldaZo
             // it opens the same way from the server or from any client.
             using (SetupDialog2 F = new SetupDialog2(SharedResources.myFocuser))
             {
-                var result = F.ShowDialog();
+                F.ShowDialog();
                 //This will open the setup dialog whether it is started by server or client
             }
 
@@ -280,7 +280,7 @@ namespace ASCOM.WeldaZo
                 case "SendCommand":
                     {
                        
-                        SharedResources.myFocuser.SendCommand(actionParameters, 1500);
+                        SharedResources.myFocuser.SendCommand(actionParameters, JalrobexFocuser.commandTimeout);
                         break;
                     }
                 case "StoreOffsetA":
@@ -407,7 +407,7 @@ namespace ASCOM.WeldaZo
             {
                 tl.LogMessage("InterfaceVersion Get", "2");
                 // Version 2 matches the IFocuserV2 interface this class implements.
-                return Convert.ToInt16("2");
+                return 2;
             }
         }
 
@@ -417,7 +417,7 @@ namespace ASCOM.WeldaZo
             {
                 string name = "Jalrobex TCF-S";
                 tl.LogMessage("Name Get", name);
-                return "Jalrobex TCF-S";
+                return name;
             }
         }
 
@@ -565,7 +565,7 @@ namespace ASCOM.WeldaZo
                         throw ex;
                     }
                 }
-                return Convert.ToInt32(SharedResources.myFocuser.CurrentPosition); // Return the focuser position
+                return SharedResources.myFocuser.CurrentPosition; // Return the focuser position
 
             }
         }

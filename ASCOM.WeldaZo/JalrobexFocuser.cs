@@ -19,7 +19,7 @@ namespace Jalrobex
         public enum PositionUnits { Steps, Microns }
         public enum DisplayBrightnessValues { Low, Medium, High, On, Off }
 
-        private const int commandTimeout = 1500;
+        internal const int commandTimeout = 1500;
         private const int moveTimeout = 60000; // As long as Focuser.Move waits for a move to end.
         private const string serialPortProfileName = "Serial Port";
 
